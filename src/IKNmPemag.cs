@@ -45,8 +45,8 @@ namespace KNmPemagBD
         void AsignaEmpresa(object pDataIN);
 
         /// <summary>
-        /// May be retried automatically after a lost connection or timeout, so the statement can
-        /// run twice.
+        /// May be retried automatically after a lost connection, so the statement can run twice.
+        /// A timeout is not retried.
         /// </summary>
         int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError);
 

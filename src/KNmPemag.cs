@@ -77,13 +77,8 @@ namespace KNmPemagBD
             }
             catch (TimeoutException te)
             {
-                // A timeout gets the same single reconnect-and-retry as a lost connection.
-                InicializaServer();
-                object AS_ApplyUpdates = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (AS_ApplyUpdates == null)
-                    return DBNull.Value;
-                else
-                    return AS_ApplyUpdates;
+                // Not retried: the server may already have applied the delta before the timeout.
+                throw new COMException(te.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -553,14 +548,8 @@ namespace KNmPemagBD
             }
             catch (TimeoutException te)
             {
-                // A timeout gets the same single reconnect-and-retry as a lost connection, so the
-                // same double-run risk applies.
-                InicializaServer();
-                object[] pDataDatos = (object[])pDataIN;
-                object[] pDataOut;
-                int valor = com.EjecutarSQL(pDataDatos, out pDataOut, out pStError);
-                pDataOUT = pDataOut;
-                return valor;
+                // Not retried: the server may already have run the statement before the timeout.
+                throw new COMException(te.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {
@@ -617,7 +606,9 @@ namespace KNmPemagBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            // Replaces the channel reference without closing the previous one.
+            // The previous channel, if any, is aborted so its connection is released.
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = new KactusDiscovery.ServiceWrapper<IKNmPemagWCF>(valueA, valueB).Channel;
         }
 

@@ -181,13 +181,18 @@ public class KNmPemagTests : IDisposable
     [Fact]
     public void AfterALostConnectionRetryingMembersLogInAgainAndOthersReportInactivity()
     {
-        KNmPemag generic = LoggedIn(), sql = LoggedIn(), records = LoggedIn();
+        KNmPemag generic = LoggedIn(), sql = LoggedIn(), apply = LoggedIn(), records = LoggedIn();
         server.Close();
         server = AppServer.AppServer.Start("127.0.0.1", port, log);
 
+        // On Mono the lost connection comes back as a timeout, which writes must not resend.
         Assert.Contains(Inactividad, Assert.Throws<COMException>(() => generic.Generic(new object[] { "M" }, out _)).Message);
-        Assert.Equal(1, sql.EjecutarSQL(new object[] { "UPDATE" }, out _, out _));
-        object parameters = "", owner = null;
+        Assert.Contains(Inactividad, Assert.Throws<COMException>(() => sql.EjecutarSQL(new object[] { "UPDATE" }, out _, out _)).Message);
+        object delta = "delta", owner = null;
+        Assert.Contains(Inactividad, Assert.Throws<COMException>(() => apply.AS_ApplyUpdates("dspDatos", delta, 0, out _, ref owner)).Message);
+        Assert.DoesNotContain("EjecutarSQL", log.ToString());
+        Assert.DoesNotContain("AS_ApplyUpdates", log.ToString());
+        object parameters = "";
         Assert.Equal("dspDatos|SELECT|", Text(records.AS_GetRecords("dspDatos", 1, out _, 0, "SELECT", ref parameters, ref owner)));
     }
 
