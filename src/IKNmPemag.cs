@@ -14,7 +14,7 @@ namespace KNmPemagBD
         /// <summary>
         /// Has to be called first. It creates the service channel that every other member uses.
         /// </summary>
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
         /// <summary>
         /// Also records the login input so the bridge can log in again automatically after a
         /// reconnect.

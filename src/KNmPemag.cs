@@ -22,8 +22,8 @@ namespace KNmPemagBD
         string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
         IKNmPemagWCF com;
 
-        String g_valueA;
-        String g_valueB;
+        String g_host;
+        String g_port;
 
         public KNmPemag()
         {
@@ -40,7 +40,7 @@ namespace KNmPemagBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                  throw new COMException(g_Txterror);
         }
@@ -602,14 +602,14 @@ namespace KNmPemagBD
         /// Must be called before any other member, because com stays null until then. The two
         /// values are kept so InicializaServer can rebuild the channel later.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
             // The previous channel, if any, is aborted so its connection is released.
             if (com != null)
                 ((IClientChannel)com).Abort();
-            com = new KactusDiscovery.ServiceWrapper<IKNmPemagWCF>(valueA, valueB).Channel;
+            com = new KactusDiscovery.ServiceWrapper<IKNmPemagWCF>(host, port).Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)
