@@ -69,11 +69,11 @@ namespace KNmPemagBD
                 // Reconnects and retries exactly once. If the retry fails, its exception is not
                 // wrapped and reaches the COM caller as a raw .NET exception.
                 InicializaServer();
-                object AS_ApplyUpdates = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (AS_ApplyUpdates == null)
+                object objAS_ApplyUpdates = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (objAS_ApplyUpdates == null)
                     return DBNull.Value;
                 else
-                    return AS_ApplyUpdates;
+                    return objAS_ApplyUpdates;
             }
             catch (TimeoutException te)
             {
@@ -123,16 +123,16 @@ namespace KNmPemagBD
             catch (CommunicationException ce)
             {
                 InicializaServer();
-                object AS_GetRecords = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref Data, ref OwnerData);
+                object objAS_GetRecords = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref Data, ref OwnerData);
                 Params = "";
-                return AS_GetRecords;
+                return objAS_GetRecords;
             }
             catch (TimeoutException te)
             {
                 InicializaServer();
-                object AS_GetRecords = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref Data, ref OwnerData);
+                object objAS_GetRecords = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref Data, ref OwnerData);
                 Params = "";
-                return AS_GetRecords;
+                return objAS_GetRecords;
             }
             catch (Exception ex)
             {
