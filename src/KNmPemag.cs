@@ -470,9 +470,7 @@ namespace KNmPemagBD
         {
             try
             {
-                object[] pDataDatos = (object[])pDataIN;
-                int valor = com.GenerarRMT(pDataDatos);
-                return valor;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -496,8 +494,7 @@ namespace KNmPemagBD
         {
             try
             {
-                object[] pDataDatos = (object[])pDataIN;
-                com.AsignaEmpresa(pDataDatos);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -522,9 +519,8 @@ namespace KNmPemagBD
         {
             try
             {
-                object[] pDataDatos = (object[])pDataIN;
                 object[] pDataOut;
-                int valor = com.EjecutarSQL(pDataDatos, out pDataOut, out pStError);
+                int valor = com.EjecutarSQL((object[])pDataIN, out pDataOut, out pStError);
                 pDataOUT = pDataOut;
                 return valor;
             }
@@ -540,9 +536,8 @@ namespace KNmPemagBD
 
                 // The cast is repeated because variables declared in the try block are not in
                 // scope in this catch.
-                object[] pDataDatos = (object[])pDataIN;
                 object[] pDataOut;
-                int valor = com.EjecutarSQL(pDataDatos, out pDataOut, out pStError);
+                int valor = com.EjecutarSQL((object[])pDataIN, out pDataOut, out pStError);
                 pDataOUT = pDataOut;
                 return valor;
             }
@@ -567,9 +562,8 @@ namespace KNmPemagBD
         {
             try
             {
-                object[] pDataIN = (object[])pDataIn;
                 object[] pDataOUT;
-                int valor = com.ExecRemoteFunction(pStMetodo, pDataIN, out pDataOUT, out pStError);
+                int valor = com.ExecRemoteFunction(pStMetodo, (object[])pDataIn, out pDataOUT, out pStError);
                 pDataOut = pDataOUT;
                 return valor;
             }
