@@ -99,7 +99,7 @@ namespace KNmPemagBD
             object[] Data;
             // An array passes through as it is. Any other value is wrapped, because the service
             // contract requires object[].
-            if (Params is object[] && Params != DBNull.Value)
+            if (Params is object[])
                 Data = (object[])Params;
             else
             {
