@@ -534,8 +534,6 @@ namespace KNmPemagBD
                 // server before the connection dropped, the statement may run twice.
                 InicializaServer();
 
-                // The cast is repeated because variables declared in the try block are not in
-                // scope in this catch.
                 object[] pDataOut;
                 int valor = com.EjecutarSQL((object[])pDataIN, out pDataOut, out pStError);
                 pDataOUT = pDataOut;
